@@ -88,13 +88,13 @@ namespace OzLidarRemoter.App {
         DependencyProperty.Register("FreqSelections", typeof(float[]), typeof(QSmartLidarControlPanel), new UIPropertyMetadata(null));
  
     [System.ComponentModel.Category("Parameters")]
-    public VELNONIA.OzData.OzDetectMode Mode
+    public AVORS.OzData.OzDetectMode Mode
     {
-      get { return (VELNONIA.OzData.OzDetectMode)GetValue(ModeProperty); }
+      get { return (AVORS.OzData.OzDetectMode)GetValue(ModeProperty); }
       set { SetValue(ModeProperty, value); }
     }
     public static readonly DependencyProperty ModeProperty =
-        DependencyProperty.Register("Mode", typeof(VELNONIA.OzData.OzDetectMode), typeof(QSmartLidarControlPanel),new PropertyMetadata(VELNONIA.OzData.OzDetectMode.SCAN, OnModePropertyChanged));
+        DependencyProperty.Register("Mode", typeof(AVORS.OzData.OzDetectMode), typeof(QSmartLidarControlPanel),new PropertyMetadata(AVORS.OzData.OzDetectMode.SCAN, OnModePropertyChanged));
 
     private static void OnModePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args) {
       ((QSmartLidarControlPanel)sender).UpdateViewByDetectMode();
@@ -112,20 +112,20 @@ namespace OzLidarRemoter.App {
         return;
       switch (Mode)
       {
-        case VELNONIA.OzData.OzDetectMode.SCAN:
+        case AVORS.OzData.OzDetectMode.SCAN:
           _gridResolution.Width = 80;
           _gridAcquisitionTime.Width = 80;
           _gridFrequency.Width = 80;
           _gridAcquisitionTotalTime.Visibility = System.Windows.Visibility.Collapsed;
           break;
-        case VELNONIA.OzData.OzDetectMode.POINT:
+        case AVORS.OzData.OzDetectMode.POINT:
           _gridResolution.Width = 60;
           _gridAcquisitionTime.Width = 60;
           _gridFrequency.Width = 60;
           _gridAcquisitionTotalTime.Width = 60;
           _gridAcquisitionTotalTime.Visibility = System.Windows.Visibility.Visible;
           break;
-        case VELNONIA.OzData.OzDetectMode.SCAN_POINT:
+        case AVORS.OzData.OzDetectMode.SCAN_POINT:
           _gridResolution.Width = 80;
           _gridAcquisitionTime.Width = 80;
           _gridFrequency.Width = 80;

@@ -219,7 +219,7 @@ namespace OzLidarRemoter.App
 
         /// <summary>
         /// A fresh proxy pointed at the configured server is handed to the dialog, which starts
-        /// from Ok when an identity is already stored and from LocalAccount otherwise.
+        /// from Success when an identity is already stored and from NoUserInfo otherwise.
         /// </summary>
         private void _btnSetupLogin_Click(object sender, RoutedEventArgs e)
         {
@@ -228,9 +228,9 @@ namespace OzLidarRemoter.App
             client.ServiceURL = Properties.Settings.Default.Server;
             dlg.MXClient = client;
             if (client.CheckIDInfo())
-                dlg.InitReason = LoginResult.Ok;
+                dlg.InitReason = LoginResult.Success;
             else
-                dlg.InitReason = LoginResult.LocalAccount;
+                dlg.InitReason = LoginResult.NoUserInfo;
             if (dlg.ShowDialog() == true)
             {
                 // The name is read from the proxy after the dialog closes, so it reflects whatever

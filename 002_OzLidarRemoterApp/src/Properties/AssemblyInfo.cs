@@ -1,0 +1,6 @@
+using System.Reflection;
+using System.Windows;
+
+[assembly: AssemblyTitle("OzLidarRemoter.App")]
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
