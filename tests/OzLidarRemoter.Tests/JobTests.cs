@@ -159,11 +159,10 @@ namespace OzLidarRemoter.Tests
             lidar.CloudDevName = "LidarA";
             lidar.IsActived = true;
 
-            Assert.True(StandIns.WaitFor(() => lidar.ConnectionState == ConnectionState.Connected));
-            Assert.Equal(CloudConnectingStates.Ok, lidar.CloudConnectingState);
+            Assert.True(StandIns.WaitFor(() => lidar.ConnectionState == ConnectionState.Connected
+                && lidar.CloudConnectingState == CloudConnectingStates.Ok
+                && lidar.GasSensorStatu == ItemStatu.Invalid && lidar.DevConsumption == 2.5f));
             Assert.Equal("LidarA", lidar.DevName);
-            Assert.True(StandIns.WaitFor(() => lidar.GasSensorStatu == ItemStatu.Invalid));
-            Assert.Equal(2.5f, lidar.DevConsumption);
 
             lidar.IsActived = false;
             Assert.True(StandIns.WaitFor(() => lidar.CloudConnectingState == CloudConnectingStates.Idle));

@@ -51,21 +51,27 @@ namespace AVORS.OzDCUClient
     {
         private ChannelFactory<IDCUService> _factory;
         private IDCUService _channel;
+        // The app polls from its session thread while the UI and the data timer call too; one
+        // call at a time, since Mono's net.tcp channel mixes up the replies of concurrent calls.
+        private readonly object _sync = new object();
 
         /// <summary>
         /// Opens net.tcp://address:port/DCU and returns the lidar's basic information.
         /// </summary>
         public OzLidarBasicInfo Connect(string address, int port)
         {
-            Close();
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            binding.MaxReceivedMessageSize = Int32.MaxValue;
-            binding.OpenTimeout = TimeSpan.FromSeconds(10);
-            binding.SendTimeout = TimeSpan.FromSeconds(10);
-            _factory = new ChannelFactory<IDCUService>(binding,
-                new EndpointAddress(string.Format("net.tcp://{0}:{1}/DCU", address, port)));
-            _channel = _factory.CreateChannel();
-            return _channel.GetBasicInfo();
+            lock (_sync)
+            {
+                Close();
+                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
+                binding.OpenTimeout = TimeSpan.FromSeconds(10);
+                binding.SendTimeout = TimeSpan.FromSeconds(10);
+                _factory = new ChannelFactory<IDCUService>(binding,
+                    new EndpointAddress(string.Format("net.tcp://{0}:{1}/DCU", address, port)));
+                _channel = _factory.CreateChannel();
+                return _channel.GetBasicInfo();
+            }
         }
 
         private void Close()
@@ -84,21 +90,33 @@ namespace AVORS.OzDCUClient
             _channel = null;
         }
 
-        public AcquisitionState GetAcquisitionState() { return _channel.GetAcquisitionState(); }
-        public OZAcqSetting GetAcquisitionSetting() { return _channel.GetAcquisitionSetting(); }
-        public OzComputeParam GetComputeParam() { return _channel.GetComputeParam(); }
-        public DeviceRunningParameter GetRunningParameter() { return _channel.GetRunningParameter(); }
-        public OzDeviceItemState[] GetItemState() { return _channel.GetItemState(); }
-        public LaserStatuCollection GetLaserStatus() { return _channel.GetLaserStatus(); }
-        public void StartAcquisition(OZAcqSetting setting) { _channel.StartAcquisition(setting); }
-        public void StopAcquisition() { _channel.StopAcquisition(); }
-        public void BeginQueryRawData(DateTime dtFrom, DateTime dtTo, BoundType bound) { _channel.BeginQueryRawData(dtFrom, dtTo, bound); }
-        public OzDataRawBin GetNextData() { return _channel.GetNextData(); }
-        public void BeginQueryLidarStateData(DateTime dtFrom, DateTime dtTo, BoundType bound) { _channel.BeginQueryLidarStateData(dtFrom, dtTo, bound); }
-        public LidarStateData GetNextLidarStateData() { return _channel.GetNextLidarStateData(); }
-        public void StartTuningCrystal() { _channel.StartTuningCrystal(); }
-        public void AbortTuningCrystal() { _channel.AbortTuningCrystal(); }
-        public void StartAPM() { _channel.StartAPM(); }
-        public bool SetDefaultComputeParam(OzComputeParam param) { return _channel.SetDefaultComputeParam(param); }
+        private T Call<T>(Func<IDCUService, T> call)
+        {
+            lock (_sync)
+                return call(_channel);
+        }
+
+        private void Call(Action<IDCUService> call)
+        {
+            lock (_sync)
+                call(_channel);
+        }
+
+        public AcquisitionState GetAcquisitionState() { return Call(c => c.GetAcquisitionState()); }
+        public OZAcqSetting GetAcquisitionSetting() { return Call(c => c.GetAcquisitionSetting()); }
+        public OzComputeParam GetComputeParam() { return Call(c => c.GetComputeParam()); }
+        public DeviceRunningParameter GetRunningParameter() { return Call(c => c.GetRunningParameter()); }
+        public OzDeviceItemState[] GetItemState() { return Call(c => c.GetItemState()); }
+        public LaserStatuCollection GetLaserStatus() { return Call(c => c.GetLaserStatus()); }
+        public void StartAcquisition(OZAcqSetting setting) { Call(c => c.StartAcquisition(setting)); }
+        public void StopAcquisition() { Call(c => c.StopAcquisition()); }
+        public void BeginQueryRawData(DateTime dtFrom, DateTime dtTo, BoundType bound) { Call(c => c.BeginQueryRawData(dtFrom, dtTo, bound)); }
+        public OzDataRawBin GetNextData() { return Call(c => c.GetNextData()); }
+        public void BeginQueryLidarStateData(DateTime dtFrom, DateTime dtTo, BoundType bound) { Call(c => c.BeginQueryLidarStateData(dtFrom, dtTo, bound)); }
+        public LidarStateData GetNextLidarStateData() { return Call(c => c.GetNextLidarStateData()); }
+        public void StartTuningCrystal() { Call(c => c.StartTuningCrystal()); }
+        public void AbortTuningCrystal() { Call(c => c.AbortTuningCrystal()); }
+        public void StartAPM() { Call(c => c.StartAPM()); }
+        public bool SetDefaultComputeParam(OzComputeParam param) { return Call(c => c.SetDefaultComputeParam(param)); }
     }
 }
