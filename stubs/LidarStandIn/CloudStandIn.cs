@@ -117,12 +117,6 @@ namespace LidarStandIn
 
         public LidarStateData GetNextLidarStateData(BoundType bound) { return Device.GetNextLidarStateData(); }
 
-        public LaserType GetLaserType()
-        {
-            OzLidarBasicInfo info = Device.BasicInfo;
-            return info == null ? default(LaserType) : info.DevType;
-        }
-
         public void TuningCrystalAsync() { Device.StartTuningCrystal(); }
         public void AbortTuningCrystal() { Device.AbortTuningCrystal(); }
 
@@ -137,6 +131,8 @@ namespace LidarStandIn
         #region Not used by the project
 
         public bool WebLogin(string loginName, string password) { throw new NotSupportedException(); }
+
+        public LaserType GetLaserType() { throw new NotSupportedException(); }
 
         public OzDevAgentWeb[] WebAccessOzDevs(int accType, OzMatrixData.OzDevConnectionState? state)
         {

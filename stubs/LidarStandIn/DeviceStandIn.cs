@@ -126,8 +126,6 @@ namespace LidarStandIn
             lock (SyncRoot)
             {
                 _acquisitionSetting = setting;
-                if (_acquisitionState == null)
-                    _acquisitionState = new AcquisitionState();
                 _acquisitionState.State = ItemStatu.Working;
             }
         }
@@ -135,22 +133,13 @@ namespace LidarStandIn
         public void StopAcquisition()
         {
             lock (SyncRoot)
-            {
-                if (_acquisitionState == null)
-                    _acquisitionState = new AcquisitionState();
                 _acquisitionState.State = ItemStatu.Idle;
-            }
         }
 
         public void BeginQueryRawData(DateTime dtFrom, DateTime dtTo, BoundType bound)
         {
             lock (SyncRoot)
-            {
-                IEnumerable<OzDataRawBin> all = _rawDatas ?? new List<OzDataRawBin>();
-                _rawQuery = new Queue<OzDataRawBin>(all
-                    .Where(d => d != null && InRange(d.AcquiredAt, dtFrom, dtTo, bound))
-                    .OrderBy(d => d.AcquiredAt));
-            }
+                _rawQuery = Select(_rawDatas, d => d.AcquiredAt, dtFrom, dtTo, bound);
         }
 
         public OzDataRawBin GetNextData()
@@ -162,12 +151,7 @@ namespace LidarStandIn
         public void BeginQueryLidarStateData(DateTime dtFrom, DateTime dtTo, BoundType bound)
         {
             lock (SyncRoot)
-            {
-                IEnumerable<LidarStateData> all = _stateDatas ?? new List<LidarStateData>();
-                _stateQuery = new Queue<LidarStateData>(all
-                    .Where(d => d != null && InRange(d.AcquiredAt, dtFrom, dtTo, bound))
-                    .OrderBy(d => d.AcquiredAt));
-            }
+                _stateQuery = Select(_stateDatas, d => d.AcquiredAt, dtFrom, dtTo, bound);
         }
 
         public LidarStateData GetNextLidarStateData()
@@ -179,23 +163,22 @@ namespace LidarStandIn
         public void StartTuningCrystal()
         {
             lock (SyncRoot)
-                EnsureLaserStatus().IsAutoPeaking = true;
+                _laserStatus.IsAutoPeaking = true;
         }
 
         public void AbortTuningCrystal()
         {
             lock (SyncRoot)
             {
-                LaserStatuCollection status = EnsureLaserStatus();
-                status.IsAutoPeaking = false;
-                status.IsTracking = false;
+                _laserStatus.IsAutoPeaking = false;
+                _laserStatus.IsTracking = false;
             }
         }
 
         public void StartAPM()
         {
             lock (SyncRoot)
-                EnsureLaserStatus().APMState = 1;
+                _laserStatus.APMState = 1;
         }
 
         public bool SetDefaultComputeParam(OzComputeParam param)
@@ -208,20 +191,14 @@ namespace LidarStandIn
         #endregion IDCUService
 
         /// <summary>
-        /// LowerBound: after dtFrom, up to and including dtTo. Upward: from dtFrom on.
+        /// The records by time, oldest first. LowerBound: after dtFrom, up to and including dtTo.
+        /// Upward: from dtFrom on.
         /// </summary>
-        private static bool InRange(DateTime at, DateTime dtFrom, DateTime dtTo, BoundType bound)
+        private static Queue<T> Select<T>(List<T> records, Func<T, DateTime> at, DateTime dtFrom, DateTime dtTo, BoundType bound)
         {
-            if (bound == BoundType.LowerBound)
-                return at > dtFrom && at <= dtTo;
-            return at >= dtFrom;
-        }
-
-        private LaserStatuCollection EnsureLaserStatus()
-        {
-            if (_laserStatus == null)
-                _laserStatus = new LaserStatuCollection();
-            return _laserStatus;
+            return new Queue<T>(records
+                .Where(d => bound == BoundType.LowerBound ? at(d) > dtFrom && at(d) <= dtTo : at(d) >= dtFrom)
+                .OrderBy(at));
         }
     }
 }
