@@ -62,9 +62,9 @@ namespace OzLidarRemoter.App
                     }
                 }
 
+                _proxy.Logout();
                 Consumer.ConnectionState = ConnectionState.Disconnected;
                 Consumer.CloudConnectingState = CloudConnectingStates.Idle;
-                _proxy.Logout();
             });
 
             thread.Start();
