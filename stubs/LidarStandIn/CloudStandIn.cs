@@ -47,14 +47,6 @@ namespace LidarStandIn
             }
         }
 
-        /// <summary>
-        /// True while this session is logged in.
-        /// </summary>
-        public bool IsLoggedIn
-        {
-            get { return _loggedIn; }
-        }
-
         public bool Login(string loginName, string password)
         {
             string user, pass;
