@@ -141,6 +141,12 @@ namespace OzLidarRemoter.Tests
 
             Assert.True(StandIns.WaitFor(() => lidar.ConnectionState == ConnectionState.Connected));
             Assert.True(StandIns.WaitFor(() => lidar.DevConsumption == 2.5f));
+
+            // Mono's net.tcp listener can stop accepting if a client connects while it opens:
+            // reopen the host the other tests use with no client trying.
+            lidar.IsActived = false;
+            _standIns.DeviceHost.Abort();
+            _standIns.DeviceHost = Hosts.StartDevice(_standIns.Device, "127.0.0.1", StandIns.DevicePort);
         }
     }
 }
