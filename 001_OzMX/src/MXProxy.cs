@@ -152,6 +152,9 @@ namespace OzMX
                             tcpBings.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
                             tcpBings.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
                             tcpBings.MaxReceivedMessageSize = Int32.MaxValue;
+                            // 中止上次登录留下的客户端，再换成新的
+                            if (_client != null)
+                                _client.Abort();
                             _client = new OzDevRemoterServiceClient(tcpBings, new EndpointAddress(url));
                             if (_client.Login(UserName, psssWeb))
                                 result = LoginResult.Success;

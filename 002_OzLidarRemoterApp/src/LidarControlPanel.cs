@@ -434,9 +434,8 @@ namespace OzLidarRemoter.App
             // null then, so enabling waits until OnApplyTemplate runs.
             if (!_isTemplated) return;
 
-            // The button and all four selectors are enabled only while connected and in Idle or
-            // Invalid. Any other status, or any connection state but Connected, disables them
-            // together.
+            // The four selectors are enabled only while connected and in Idle or Invalid. The
+            // button stays enabled whenever connected, so a running acquisition can be stopped.
             if (this.ConnectionState == ConnectionState.Connected &&
                 (AcquisitionStatu == ItemStatu.Idle || AcquisitionStatu == ItemStatu.Invalid))
             {
@@ -448,7 +447,7 @@ namespace OzLidarRemoter.App
             }
             else
             {
-                _btnAcq.IsEnabled = false;
+                _btnAcq.IsEnabled = this.ConnectionState == ConnectionState.Connected;
                 _cbxTotalTime.IsEnabled = false;
                 _cbxTime.IsEnabled = false;
                 _cbxFreq.IsEnabled = false;

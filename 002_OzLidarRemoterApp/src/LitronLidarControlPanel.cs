@@ -692,8 +692,8 @@ namespace OzLidarRemoter.App
         }
 
         /// <summary>
-        /// The acquisition button and all four selection boxes are enabled and disabled together.
-        /// They are editable only while connected and not acquiring (Ready or Invalid).
+        /// The four selection boxes are editable only while connected and not acquiring (Ready or
+        /// Invalid). The acquisition button stays enabled whenever connected, so it can also stop.
         /// </summary>
         private void UpdateInputsStates()
         {
@@ -713,7 +713,7 @@ namespace OzLidarRemoter.App
             }
             else
             {
-                _btnAcq.IsEnabled = false;
+                _btnAcq.IsEnabled = ConnectionState == ConnectionState.Connected;
                 _cbxTotalTime.IsEnabled = false;
                 _cbxTime.IsEnabled = false;
                 _cbxFreq.IsEnabled = false;

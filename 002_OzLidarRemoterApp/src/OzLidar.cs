@@ -1358,9 +1358,11 @@ namespace OzLidarRemoter.App
 
             _dataLoader.EndLoadingRawData();
 
-            // Reschedules only when an acquisition setting exists. If the setting is null, polling
-            // stops after this pass until the connection state starts it again.
-            if (AcquisitionSetting != null)
+            // Reschedules only when an acquisition setting exists and the connection has not
+            // dropped during the pass (Disconnected and ConnectionLost stop the timer). Else
+            // polling stops after this pass until the connection state starts it again.
+            if (AcquisitionSetting != null && ConnectionState != ConnectionState.Disconnected &&
+                ConnectionState != ConnectionState.ConnectionLost)
                 StartRTDataTimer(AcquisitionSetting.AcqTime < 10 ? 10 : AcquisitionSetting.AcqTime);
         }
 

@@ -368,8 +368,8 @@ namespace OzLidarRemoter.App {
       }
     }
     /// <summary>
-    /// The acquisition button and all four selectors share one rule: enabled only when connected
-    /// and the status is Idle or Acquired.
+    /// The four selectors are enabled only when connected and the status is Idle or Acquired. The
+    /// acquisition button stays enabled whenever connected, so it can also stop.
     /// </summary>
     private void UpdateInputsStates() {
       if (!_isTemplated)
@@ -383,7 +383,7 @@ namespace OzLidarRemoter.App {
         _cbxResolution.IsEnabled = true;
       }
       else {
-        _btnAcq.IsEnabled = false;
+        _btnAcq.IsEnabled = ConnectionState == OzLidarRemoter.App.ConnectionState.Connected;
         _cbxTotalTime.IsEnabled = false;
         _cbxTime.IsEnabled = false;
         _cbxFreq.IsEnabled = false;

@@ -68,7 +68,8 @@ namespace OzLidarRemoter.App
             hostBox = Template.FindName("PART_txtHost", this) as EditBox;
             hostBox.KeyDown+=new KeyEventHandler(hostBox_KeyDown);
             // Brings the buttons and visual states in line with values set before the template
-            // existed; property callbacks that ran earlier touched fields that were still null.
+            // existed; property callbacks that ran earlier found the fields still null and did
+            // nothing.
             OnIsRemoterActivedChanged();
         }
 
@@ -110,8 +111,7 @@ namespace OzLidarRemoter.App
         }
         
         /// <summary>
-        /// Runs UpdateState directly, so a RemoterState change made before the template is applied
-        /// reaches null fields.
+        /// Runs UpdateState directly; before the template is applied that is a no-op.
         /// </summary>
         private static void OnRemoterStatePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
@@ -134,16 +134,17 @@ namespace OzLidarRemoter.App
         }
 
         /// <summary>
-        /// Calls UpdateState rather than OnIsRemoterActivedChanged, so the Connect/Disconnect
-        /// operation state is only set when the template is applied.
+        /// Sets the Connect/Disconnect operation state as well as the connection visuals.
         /// </summary>
         private static void OnIsRemoterActivedPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
-            ((TerminalPanelLAN)sender).UpdateState();
+            ((TerminalPanelLAN)sender).OnIsRemoterActivedChanged();
         }
 
         private void OnIsRemoterActivedChanged()
         {
+            if (btnChange == null)
+                return;
             btnChange.IsEnabled = true;
             if (IsRemoterActived)
                 VisualStateManager.GoToState(this, "Disconnect", true);
@@ -154,10 +155,13 @@ namespace OzLidarRemoter.App
 
         /// <summary>
         /// Maps the pair (RemoterState, IsRemoterActived) to the button caption, its enabled state,
-        /// whether the host can be edited, and the RemotorStates visual state.
+        /// whether the host can be edited, and the RemotorStates visual state. A no-op until both
+        /// parts exist.
         /// </summary>
         private void UpdateState()
         {
+            if (hostBox == null || btnChange == null)
+                return;
             switch (RemoterState)
             {
                 case ConnectionState.Disconnected:

@@ -20,10 +20,10 @@ namespace OzLidarRemoter.App
         public static readonly DependencyProperty IsTrackingProperty =
             DependencyProperty.Register("IsTracking", typeof(bool), typeof(TuningCrystalPanel), new PropertyMetadata(false));
         public static readonly DependencyProperty IsLaserOnProperty =
-            DependencyProperty.Register("IsLaserOn", typeof(bool), typeof(TuningCrystalPanel), new PropertyMetadata(false));
+            DependencyProperty.Register("IsLaserOn", typeof(bool), typeof(TuningCrystalPanel), new PropertyMetadata(false, OnIsLaserOnPropertyChanged));
         /// <summary>
-        /// Only this flag has a change callback; the repeak button is enabled when no operation is
-        /// running and the laser is on.
+        /// This flag and IsLaserOn have change callbacks; the repeak button is enabled when no
+        /// operation is running and the laser is on.
         /// </summary>
         public static readonly DependencyProperty IsOpratingProperty =
             DependencyProperty.Register("IsOprating", typeof(bool), typeof(TuningCrystalPanel), new PropertyMetadata(false, OnIsOpratingPropertyChanged));
@@ -80,13 +80,19 @@ namespace OzLidarRemoter.App
             ((TuningCrystalPanel)sender).OnIsOpratingChanged((bool)args.NewValue);
         }
 
+        private static void OnIsLaserOnPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
+        {
+            TuningCrystalPanel panel = (TuningCrystalPanel)sender;
+            panel.OnIsOpratingChanged(panel.IsOprating);
+        }
+
         /// <summary>
-        /// IsLaserOn is read but does not trigger this, so switching the laser on or off changes
-        /// the button only on the next IsOprating change. A change before the template is applied
-        /// hits a null button.
+        /// A no-op until the template supplies the button; OnApplyTemplate calls it then.
         /// </summary>
         private void OnIsOpratingChanged(bool isOperating)
         {
+            if (_btnRepeak == null)
+                return;
             _btnRepeak.IsEnabled = !isOperating && IsLaserOn;
         }
 
@@ -95,6 +101,7 @@ namespace OzLidarRemoter.App
             base.OnApplyTemplate();
             _btnRepeak = Template.FindName("btnRepeak", this) as Button;
             _btnRepeak.Click += new RoutedEventHandler(_btnRepeak_Click);
+            OnIsOpratingChanged(IsOprating);
         }
 
         /// <summary>
