@@ -221,7 +221,7 @@ namespace OzLidarRemoter.App
         /// </summary>
         public static readonly DependencyProperty SelectedFrequencyProperty = DependencyProperty.Register(
                                                                 "SelectedFrequency", typeof(float), typeof(LitronLidarControlPanel),
-                                                                new FrameworkPropertyMetadata((float)10f));
+                                                                new FrameworkPropertyMetadata(10f));
 
         /// <summary>
         /// Get or Set the frequency. (float, Display Hz unit)
@@ -239,7 +239,7 @@ namespace OzLidarRemoter.App
         /// </summary>
         public static readonly DependencyProperty AcquisitionTimeProperty = DependencyProperty.Register(
                                                                                 "AcquisitionTime", typeof(int), typeof(LitronLidarControlPanel),
-                                                                                new FrameworkPropertyMetadata((int)1));
+                                                                                new FrameworkPropertyMetadata(1));
 
         /// <summary>
         /// Get or Set the Acquisition time. (int, Display Second unit)
@@ -257,7 +257,7 @@ namespace OzLidarRemoter.App
         /// </summary>
         public static readonly DependencyProperty AcquisitionTotalTimeProperty = DependencyProperty.Register(
                                                                                 "AcquisitionTotalTime", typeof(int), typeof(LitronLidarControlPanel),
-                                                                                new FrameworkPropertyMetadata((int)1));
+                                                                                new FrameworkPropertyMetadata(1));
 
         /// <summary>
         /// Get or Set the totalTime. (int, Display Second unit)
@@ -274,7 +274,7 @@ namespace OzLidarRemoter.App
         /// </summary>
         public static readonly DependencyProperty ResolutionProperty =
                                                                 DependencyProperty.Register("Resolution", typeof(float), typeof(LitronLidarControlPanel),
-                                                                new FrameworkPropertyMetadata((float)15d));
+                                                                new FrameworkPropertyMetadata(15f));
 
         /// <summary>
         /// Get or Set the Resolution (line/rad).
@@ -293,7 +293,7 @@ namespace OzLidarRemoter.App
         public static readonly DependencyProperty DevConsumptionProperty =
                                                                         DependencyProperty.Register("DevConsumption",
                                                                         typeof(float), typeof(LitronLidarControlPanel),
-                                                                        new UIPropertyMetadata((float)0.0f));
+                                                                        new UIPropertyMetadata(0.0f));
 
         /// <summary>
         /// Get or Set the DevConsumption

@@ -29,16 +29,16 @@ namespace OzLidarRemoter.App
     public partial class MainWindow : Window
     {
         public static readonly DependencyProperty AcquisitionTotalTimeProperty =
-                DependencyProperty.Register("AcquisitionTotalTime", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata((Int32)1));
+                DependencyProperty.Register("AcquisitionTotalTime", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata(1));
 
         public static readonly DependencyProperty AcquisitionTimeProperty =
-            DependencyProperty.Register("AcquisitionTime", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata((Int32)1));
+            DependencyProperty.Register("AcquisitionTime", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata(1));
 
         public static readonly DependencyProperty ResolutionProperty =
-            DependencyProperty.Register("Resolution", typeof(Single), typeof(MainWindow), new FrameworkPropertyMetadata((Single)15.0f));
+            DependencyProperty.Register("Resolution", typeof(Single), typeof(MainWindow), new FrameworkPropertyMetadata(15.0f));
 
         public static readonly DependencyProperty SelectedFrequencyProperty =
-            DependencyProperty.Register("SelectedFrequency", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata((Int32)10));
+            DependencyProperty.Register("SelectedFrequency", typeof(Int32), typeof(MainWindow), new FrameworkPropertyMetadata(10));
 
         public static readonly DependencyProperty UseVoltageForEnergyProperty =
             DependencyProperty.Register("UseVoltageForEnergy", typeof(Boolean), typeof(MainWindow), new FrameworkPropertyMetadata(false));

@@ -150,7 +150,7 @@ namespace OzLidarRemoter.App {
     }
     public static readonly DependencyProperty AcquisitionTimeProperty =
         DependencyProperty.Register("AcquisitionTime", typeof(int), typeof(QSmartLidarControlPanel),
-            new FrameworkPropertyMetadata((int)1));
+            new FrameworkPropertyMetadata(1));
     [System.ComponentModel.Category("Parameters")]
     public int AcquisitionTotalTime
     {
@@ -159,7 +159,7 @@ namespace OzLidarRemoter.App {
     }
     public static readonly DependencyProperty AcquisitionTotalTimeProperty =
         DependencyProperty.Register("AcquisitionTotalTime", typeof(int), typeof(QSmartLidarControlPanel),
-            new FrameworkPropertyMetadata((int)1));
+            new FrameworkPropertyMetadata(1));
     [System.ComponentModel.Category("Parameters")]
     public float Resolution
     {
