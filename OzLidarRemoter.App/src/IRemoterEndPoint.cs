@@ -64,9 +64,9 @@ namespace OzLidarRemoter.App
                 {
                     // The previous value is kept because _consumer is overwritten before the
                     // notification that receives both values.
-                    OzLidar tmp = _consumer;
+                    OzLidar oldConsumer = _consumer;
                     _consumer = value;
-                    OnConsumerChanged(tmp, _consumer);
+                    OnConsumerChanged(oldConsumer, _consumer);
                 }
             }
         }

@@ -247,7 +247,7 @@ namespace OzLidarRemoter.App
                 // otherwise the computed profiles are reloaded for the last TimeSpan hours up to
                 // now.
                 if (newDataCount == 0 && newStateCount == 0)
-                    _messagePanel.Message = String.Format("没有新数据。");
+                    _messagePanel.Message = "没有新数据。";
                 else
                 {
                     // Last() throws on an empty sequence, so the summary is written only when at
@@ -608,7 +608,7 @@ namespace OzLidarRemoter.App
                                 
                             }
                             catch { result = false; }
-                            if(!result)MessageBox.Show(String.Format("同步反演参数失败，当前雷达服务版本不支持此项功能。"));
+                            if(!result)MessageBox.Show("同步反演参数失败，当前雷达服务版本不支持此项功能。");
                             // The device parameters are replaced with the custom ones even when
                             // the upload fails, so later default resets use them.
                             OzLidar.Instance.ComputeParam = newParam;
@@ -625,7 +625,6 @@ namespace OzLidarRemoter.App
                 OzLidar.Instance.DataLoader.LoadCaculatedDataAsync(_dataView.SelectedAlgrithms, 
                     new DateTimeRange(){StartTime =  DateTime.Now.AddHours(-OzLidar.Instance.TimeSpan),EndTime = DateTime.Now});
             }
-            paramUI = null;
         }
 
         private void GPSLocateButton_Click(object sender, RoutedEventArgs e)
@@ -642,8 +641,8 @@ namespace OzLidarRemoter.App
                 // map pans in.
                 if (UseMarsProjection)
                 {
-                    GeoLocation ms = GPSToMars.ToMars(OzLidar.Instance.Location);
-                    center = new ESRI.ArcGIS.Client.Geometry.MapPoint(ms.Longitude, ms.Latitude);
+                    GeoLocation marsLocation = GPSToMars.ToMars(OzLidar.Instance.Location);
+                    center = new ESRI.ArcGIS.Client.Geometry.MapPoint(marsLocation.Longitude, marsLocation.Latitude);
                 }
                 else
                 {

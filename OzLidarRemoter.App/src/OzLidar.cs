@@ -351,8 +351,6 @@ namespace OzLidarRemoter.App
                         _timeSpan = value;
                         NotifyPropertyChanged("TimeSpan");
                     }
-                    else
-                        value = TimeSpan;
                 }
             }
         }
@@ -429,14 +427,13 @@ namespace OzLidarRemoter.App
                 if (_acqState != value)
                 {
                     ItemStatu oldState = _acqState;
-                    ItemStatu newState = value;
                     _acqState = value;
                     NotifyPropertyChanged("AcquisitionState");
                     if (AcquisitionStateChanged != null)
                         AcquisitionStateChanged(this, new AcquisitionStateChangedEventArgs()
                         {
                             OldState = oldState,
-                            NewState = newState
+                            NewState = value
                         });
                 }
             }
@@ -472,18 +469,17 @@ namespace OzLidarRemoter.App
                 if (_acqSetting != value)
                 {
                     OZAcqSetting oldValue = _acqSetting;
-                    OZAcqSetting newValue = value;
                     _acqSetting = value;
 
                     NotifyPropertyChanged("AcquisitionSetting");
                     if (OZAcqSettingChanged != null)
                     {
-                        if (newValue != null)
+                        if (value != null)
                         {
                             OZAcqSettingChanged(this, new OZAcqSettingChangedEventArgs()
                                                     {
                                                         OldSetting = oldValue,
-                                                        NewSetting = newValue
+                                                        NewSetting = value
                                                     });
                         }
                     }
@@ -1207,10 +1203,10 @@ namespace OzLidarRemoter.App
             {
                 if (_connState != value)
                 {
-                    ConnectionState connState = _connState;
+                    ConnectionState oldState = _connState;
                     _connState = value;
                     NotifyPropertyChanged("ConnectionState");
-                    OnConnectingStateChanged(connState, value);
+                    OnConnectingStateChanged(oldState, value);
                 }
             }
         }

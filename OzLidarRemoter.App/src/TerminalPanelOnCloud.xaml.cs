@@ -239,7 +239,6 @@ namespace OzLidarRemoter.App
             }
             // Logout runs whether or not the dialog was accepted.
             client.Logout();
-            client = null;
         }
 
         private void btnChange_Click(object sender, RoutedEventArgs e)

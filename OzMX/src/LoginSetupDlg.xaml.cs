@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.IO;
 using System.Windows;
@@ -80,7 +79,7 @@ namespace OzMX
             // 保存ID信息
             byte[] dataByte = new byte[3] { (byte)loginName.Length, (byte)serialNumber.Length, (byte)password.Length };
             StringBuilder sbSrc = new StringBuilder();
-            foreach (byte b in dataByte.ToArray())
+            foreach (byte b in dataByte)
                 sbSrc.AppendFormat("{0:X2}", b);
             sbSrc.Append(loginName);
             sbSrc.Append(serialNumber);

@@ -66,7 +66,7 @@ namespace OzMX
         /// <returns></returns>
         public bool CheckIDInfo()
         {
-            bool result = false; ;
+            bool result = false;
 
             string currSerialNumber = HostInfoHelper.GetHardDiskID();
             if (string.IsNullOrEmpty(currSerialNumber))
@@ -100,9 +100,9 @@ namespace OzMX
                             // 检查登录用的用户名
                             if (loginName == UserName)
                             {
-                                var pass = srcDecrypt.Substring(6 + dataLens[0], dataLens[1]);
+                                var serialNumber = srcDecrypt.Substring(6 + dataLens[0], dataLens[1]);
                                 // 检查硬盘序列号
-                                result = pass == currSerialNumber;
+                                result = serialNumber == currSerialNumber;
                             }
                         }
                     }
